@@ -168,7 +168,7 @@ namespace HexGame.Example
         private void Save()
         {
             Viewer.SaveLevel();
-            foreach (var tile in SaveAsset.tile ?? new List<TileDataSO>())
+            foreach (var tile in SaveAsset.tile)
             {
                 Console.WriteLine($"saved {tile.cellCoords}: yellow {tile.yellowTiles}, red {tile.redTiles}, " +
                                   $"blue {tile.blueTiles}");

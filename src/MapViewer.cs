@@ -165,9 +165,9 @@ namespace HexGame
                 }
             }
 
-            // The completion dialog is started only when a save asset is assigned, even though
-            // every tile already matches.
-            if (saveMapToSO is not null)
+            // The completion dialog is started only when a target was loaded, from the level or
+            // from the save asset, as ResetData reads them.
+            if (level is not null || saveMapToSO is not null)
             {
                 Debug.Log("Match found!");
                 StartCoroutine(ShowCompletedDialog());

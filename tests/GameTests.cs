@@ -91,6 +91,19 @@ namespace HexGame.Tests
             Assert.Contains("play time: 0.0", scene.Screen());
         }
 
+        [Theory]
+        [InlineData("saveMapToSO")]
+        public void WinNeedsNeitherTheSaveAssetNorTheLevelList(string unassigned)
+        {
+            var scene = new Scene(1);
+            Scene.Load(scene.Viewer, (unassigned, null));
+
+            scene.Do("select yellow");
+            scene.Do("click 150 125");
+            scene.Run();
+            Assert.True(scene.CompletedDialog.activeSelf);
+        }
+
         [Fact]
         public void LastLevelFinishesWithTheFinishDialogAndSound()
         {

@@ -214,11 +214,11 @@ namespace HexGame
                 }
                 // The finish sound replaces the normal win sound only on the last level; if the
                 // needed clip is missing, no sound plays.
-                if (winSFX != null && !levels.IsLastLevel())
+                if (winSFX != null && levels?.IsLastLevel() != true)
                 {
                     winSFX.Play(); // Start playing success sound
                 }
-                else if(finishSFX != null && levels.IsLastLevel())
+                else if(finishSFX != null && levels?.IsLastLevel() == true)
                 {
                     finishSFX.Play(); // Start playing success sound
                 }
@@ -237,7 +237,7 @@ namespace HexGame
 
             if (won)
             {
-                if (levels.IsLastLevel())
+                if (levels?.IsLastLevel() == true)
                 {
                     // On the last level the finish dialog is preferred and the completed dialog is
                     // the fallback when it is not assigned.

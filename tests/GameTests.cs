@@ -93,6 +93,7 @@ namespace HexGame.Tests
 
         [Theory]
         [InlineData("saveMapToSO")]
+        [InlineData("levels")]
         public void WinNeedsNeitherTheSaveAssetNorTheLevelList(string unassigned)
         {
             var scene = new Scene(1);

@@ -32,7 +32,7 @@ namespace HexGame
         [SerializeField] private AudioSource sfx;
 
         [SerializeField] private Counter counter;
-        private Vector3 placementWorldPosision;
+        private Vector3 placementWorldPosition;
 
         void Start()
         {
@@ -71,16 +71,16 @@ namespace HexGame
             }
             
             
-                placementWorldPosision = worldPosition;
+                placementWorldPosition = worldPosition;
                 
                 Vector3Int pos;
                 // When a background map is set, taps outside it are ignored and the tap snaps to
                 // the nearest hex corner before the placement cell is looked up.
                 if (backgroundTilemap != null)
                 {
-                    Vector3Int getTile = backgroundTilemap.WorldToCell(worldPosition);
+                    Vector3Int backgroundCell = backgroundTilemap.WorldToCell(worldPosition);
                     
-                    if (!backgroundTilemap.HasTile(getTile))
+                    if (!backgroundTilemap.HasTile(backgroundCell))
                     {
                         return;
                     }
@@ -190,12 +190,12 @@ namespace HexGame
         private Vector3 SnapMousePosition()
         {
             GetNeighbors(backgroundTilemap, worldPosToCellCoord, out neighborPos);
-            int closestNeighbor = GetClosestNeighbor(neighborPos, placementWorldPosision);
-            if (Vector3.Distance(placementWorldPosision, neighborPos[closestNeighbor]) < backgroundTilemap.cellSize.x / 2)
+            int closestNeighbor = GetClosestNeighbor(neighborPos, placementWorldPosition);
+            if (Vector3.Distance(placementWorldPosition, neighborPos[closestNeighbor]) < backgroundTilemap.cellSize.x / 2)
             {
                 return neighborPos[closestNeighbor];
             }
-            return placementWorldPosision;
+            return placementWorldPosition;
         }
 
         private Vector3 GetMousePos()

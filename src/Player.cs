@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
-using Tilemap = UnityEngine.Tilemaps.Tilemap;
 
 namespace HexGame
 {
@@ -249,7 +248,7 @@ namespace HexGame
             // The first tile in m_Tiles is the empty state; an empty list throws here.
             Tile backgroundTile = m_Tiles[0];
 
-            UnityEngine.Vector3Int size = m_TileMap.size;
+            Vector3Int size = m_TileMap.size;
             
             for (int x = 0; x < size.x; x++)
             {

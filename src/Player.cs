@@ -162,6 +162,8 @@ namespace HexGame
                 return;
             }
 
+            // Input is ignored while the marker is moving, so a move is never interrupted in the
+            // middle.
             if (IsMoving)
             {
                 return;
@@ -169,9 +171,7 @@ namespace HexGame
             
             Vector3Int currentPosition = m_TileMap.WorldToCell(transform.position);
 
-            // Input is ignored while the marker is moving, so a move is never interrupted in the
-            // middle.
-            if (!CanPlaceOneAtPose(currentPosition))
+            if (!CanPlaceOneAtPosition(currentPosition))
             {
                 return;
             }
@@ -188,7 +188,7 @@ namespace HexGame
             m_MapViewer.UpdateResult(transform.position, removed, added);
         }
 
-        private bool CanPlaceOneAtPose(Vector3Int pos)
+        private bool CanPlaceOneAtPosition(Vector3Int pos)
         {
             return m_TileMap.HasTile(pos);
         }

@@ -414,7 +414,6 @@ namespace HexGame
             saveMapToSO.mapSize = m_MapViewerTilemap.size;
             // The old list is replaced, not appended to, so a save never mixes with earlier
             // entries.
-            saveMapToSO.tile = null;
             saveMapToSO.tile = new List<TileDataSO>();
             for (int x = 0; x < saveMapToSO.mapSize.x; x++)
             {
@@ -430,7 +429,7 @@ namespace HexGame
                             blueTiles = m_tilesData[x, y].BlueCount,
                             cellCoords = cellPosition
                         };
-                        saveMapToSO.tile?.Add(tileData);
+                        saveMapToSO.tile.Add(tileData);
                     }
                 }
             }

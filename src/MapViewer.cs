@@ -220,7 +220,7 @@ namespace HexGame
                 }
                 else if(finishSFX != null && levels?.IsLastLevel() == true)
                 {
-                    finishSFX.Play(); // Start playing success sound
+                    finishSFX.Play(); // Start playing finish sound
                 }
             }
             else if (failSFX != null)
